@@ -198,9 +198,8 @@ public class GameManager : MonoBehaviour
                 }
                 else if (ofInteger == 0) // DELETE
                 {
-                    // Not followed by NewEntry, so the cleared markers are saved with the next
-                    // change.
                     markerWheel.CurrentCell.HideMarkers();
+                    NewEntry();
                 }
                 else
                 {
