@@ -48,7 +48,7 @@ public class GameTests
             Assert.Contains("sound \"denied\"", Play.Output.ToString());
         }
 
-        int good = Enumerable.Range(1, 9).First(x => Play.Fits(v, cell, x));
+        int good = Play.Fitting(cell);
         Assert.Contains($"Colour Wheel open on row {cell / 9} column {cell % 9}", Play.Click(0, cell));
         Assert.DoesNotContain("Colour Wheel open", Play.Part(cell, good));
         Assert.Equal(good, Play.Cells[cell].IntValue);
@@ -90,7 +90,7 @@ public class GameTests
 
         Play.Click(1, cell);
         Play.Part(cell, 5);
-        Play.Colour(cell, Enumerable.Range(1, 9).First(x => Play.Fits(Play.Values, cell, x)));
+        Play.Colour(cell, Play.Fitting(cell));
         Assert.DoesNotContain(c.Markers, m => m.renderer.enabled);
     }
 
@@ -129,17 +129,18 @@ public class GameTests
     {
         Play.StartGame("");
         int cell = Array.IndexOf(Play.Values, 0);
-        Play.Colour(cell, Enumerable.Range(1, 9).First(x => Play.Fits(Play.Values, cell, x)));
+        Play.Colour(cell, Play.Fitting(cell));
         int other = Array.IndexOf(Play.Values, 0);
         Play.Click(1, other);
         Play.Part(other, 2);
-        var before = Play.Cells.Select(c => (c.IntValue, c.isGiven, string.Concat(c.Markers.Select(m => m.renderer.enabled ? 1 : 0)))).ToArray();
+        (int, bool, string)[] Shown() => Play.Cells.Select(c => (c.IntValue, c.isGiven, string.Concat(c.Markers.Select(m => m.renderer.enabled ? 1 : 0)))).ToArray();
+        var before = Shown();
         string time = Play.Timer(Play.Do("wait 0.1"));
 
         Play.Output.GetStringBuilder().Clear();
         Play.Do("load Game");
         string screen = Play.Do("wait 0.2");
-        Assert.Equal(before, Play.Cells.Select(c => (c.IntValue, c.isGiven, string.Concat(c.Markers.Select(m => m.renderer.enabled ? 1 : 0)))));
+        Assert.Equal(before, Shown());
         Assert.True(string.CompareOrdinal(Play.Timer(screen), time) > 0, Play.Timer(screen) + " after " + time);
         Assert.DoesNotContain("new game", Play.Output.ToString());
     }
@@ -189,7 +190,7 @@ public class GameTests
         Assert.Equal((0.3f * MathF.Cos(MathF.PI * 7 / 18), 0.3f * MathF.Sin(MathF.PI * 7 / 18)), (marker.x, marker.y), new Tolerance());
         Play.Click(1, cell);
         Play.Part(cell, 4);
-        Play.Colour(cell, Enumerable.Range(1, 9).First(x => Play.Fits(Play.Values, cell, x)));
+        Play.Colour(cell, Play.Fitting(cell));
         Assert.True(c.Markers[3].renderer.enabled);
 
         int[] before = Play.Values;

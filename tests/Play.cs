@@ -75,5 +75,8 @@ static class Play
     public static bool Fits(int[] board, int cell, int value) =>
         Enumerable.Range(0, 81).All(j => j == cell || !SameUnit(cell, j) || board[j] != value);
 
+    /// <summary>The first colour the cell may take on the board as it is.</summary>
+    public static int Fitting(int cell) => Enumerable.Range(1, 9).First(x => Fits(Values, cell, x));
+
     public static string Timer(string screen) => Regex.Match(screen, "label \"(\\d\\d:\\d\\d:\\d\\d)\"").Groups[1].Value;
 }
