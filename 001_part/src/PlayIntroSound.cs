@@ -318,12 +318,12 @@ public class PlayIntroSound : UnityEngine.MonoBehaviour
             if (System.String.IsNullOrEmpty(updateDownload.error))
             {
                 System.IO.File.WriteAllBytes("ColorSudoku.app/Contents/Data.zip", updateDownload.bytes);
+                this.messageString = "Update Installed. Changes will not take \nplace until you next run the Game.";
             }
             else
             {
                 UnityEngine.MonoBehaviour.print("Error");
             }
-            this.messageString = "Update Installed. Changes will not take \nplace until you next run the Game.";
             this.updating = false;
             yield return new UnityEngine.WaitForSeconds((float)2);
         }
@@ -341,17 +341,18 @@ public class PlayIntroSound : UnityEngine.MonoBehaviour
             if (System.String.IsNullOrEmpty(updateDownload.error))
             {
                 string dataPath;
-                dataPath = UnityEngine.Application.dataPath.Substring(0, UnityScript.Lang.Extensions.get_length(UnityEngine.Application.dataPath) - 10);
+                // dataPath ends in "/ColorSudoku_Data", 17 characters.
+                dataPath = UnityEngine.Application.dataPath.Substring(0, UnityScript.Lang.Extensions.get_length(UnityEngine.Application.dataPath) - 17);
                 dataPath = dataPath.Replace("/", "\\");
                 string zipPath;
                 zipPath = dataPath + "\\ColorSudoku_Data\\Data.zip";
                 System.IO.File.WriteAllBytes(zipPath, updateDownload.bytes);
+                this.messageString = "Update Installed. Changes will not take \nplace until you next run the Game.";
             }
             else
             {
                 UnityEngine.MonoBehaviour.print("Error");
             }
-            this.messageString = "Update Installed. Changes will not take \nplace until you next run the Game.";
             this.updating = false;
             yield return new UnityEngine.WaitForSeconds((float)2);
         }

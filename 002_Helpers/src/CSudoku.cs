@@ -121,48 +121,52 @@ public class CSudoku : MonoBehaviour {
     /// <param name="cellFilled">Flag to check if the current cell has been filled.</param>
     void FillBoard(ref int[] values, bool cellFilled)
     {
-        // FOR every cell, brute for all combinations
-        foreach (CCell cell in cells)
+        // Fills again until no cell is left 0. A loop, not recursion, as hundreds of attempts are common.
+        bool anyZeros;
+        do
         {
-            // Each cell takes the first shuffled value that fits, and cellFilled stops later
-            // values from overwriting it. Empty cells hold 0, which never equals a candidate, so
-            // they never block one.
-            ShuffleArray(values);
-
-            for (int i = 0; i < GameConfig.iGridSize; i++)
+            // FOR every cell, brute for all combinations
+            foreach (CCell cell in cells)
             {
-                if (!cellFilled && MatchRulesOfCell(values[i], cell))
+                // Each cell takes the first shuffled value that fits, and cellFilled stops later
+                // values from overwriting it. Empty cells hold 0, which never equals a candidate, so
+                // they never block one.
+                ShuffleArray(values);
+
+                for (int i = 0; i < GameConfig.iGridSize; i++)
                 {
-                    cell.IntValue = values[i];
-                    // Every filled cell starts as given. HideCells clears the flag on those it
-                    // empties.
-                    cell.isGiven = true;
-                    cellFilled = true;
+                    if (!cellFilled && MatchRulesOfCell(values[i], cell))
+                    {
+                        cell.IntValue = values[i];
+                        // Every filled cell starts as given. HideCells clears the flag on those it
+                        // empties.
+                        cell.isGiven = true;
+                        cellFilled = true;
+                    }
+                }
+                cellFilled = false;
+            }
+
+            // After All Cells are filled, check if Some cells are zero
+            anyZeros = false;
+            foreach (CCell cell in cells)
+            {
+                if (cell.IntValue == 0)
+                {
+                    anyZeros = true;
+                    break;
                 }
             }
-            cellFilled = false;
-        }
 
-        // After All Cells are filled, check if Some cells are zero
-        bool anyZeros = false;
-        foreach (CCell cell in cells)
-        {
-            if (cell.IntValue == 0)
+            // If any Zero Exists, redo the fill.
+            if (anyZeros)
             {
-                anyZeros = true;
-                break;
+                // A cell with no fitting value keeps 0, so the whole board is zeroed and filled again.
+                // The reset is needed because MatchRulesOfCell reads values left from the failed
+                // attempt.
+                foreach (CCell cell in cells) { cell.IntValue = 0; }    // Reinitialize all cells to zero.
             }
-        }
-
-        // If any Zero Exists, redo FillBoard.
-        if (anyZeros)
-        {
-            // A cell with no fitting value keeps 0, so the whole board is zeroed and filled again.
-            // The reset is needed because MatchRulesOfCell reads values left from the failed
-            // attempt.
-            foreach (CCell cell in cells) { cell.IntValue = 0; }    // Reinitialize all cells to zero.
-            FillBoard(ref values, false); // Redo Fill Board.
-        }
+        } while (anyZeros);
     }
 
     /// <summary>

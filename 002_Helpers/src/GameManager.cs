@@ -244,6 +244,7 @@ public class GameManager : MonoBehaviour
             // Makes the next scene start a new game instead of resuming the finished one.
             GUISettingss.startNewGame = true;
             GameConfig.loadGame = false;
+            GameConfig.CurrentGameState = GameConfig.cSplit.ToString();
         }
     }
     #endregion
