@@ -140,37 +140,37 @@ public class GameConfig : MonoBehaviour
         }
         else
         {
-            loadGame = !GUISettingss.startNewGame;
+            loadGame = !GUISettings.startNewGame;
 
             // Same ranges, picked by menu level 0 to 4.
-            if (GUISettingss.selectionLevel == 0)
+            if (GUISettings.selectionLevel == 0)
             {
                 iLvlofDf = Random.Range(10, 19);
             }
-            if (GUISettingss.selectionLevel == 1)
+            if (GUISettings.selectionLevel == 1)
             {
                 iLvlofDf = Random.Range(20, 29);
             }
-            if (GUISettingss.selectionLevel == 2)
+            if (GUISettings.selectionLevel == 2)
             {
                 iLvlofDf = Random.Range(30, 39);
             }
-            if (GUISettingss.selectionLevel == 3)
+            if (GUISettings.selectionLevel == 3)
             {
                 iLvlofDf = Random.Range(40, 49);
             }
-            if (GUISettingss.selectionLevel == 4)
+            if (GUISettings.selectionLevel == 4)
             {
                 iLvlofDf = Random.Range(50, 59);
             }
 
             // From the GUI Menu
-            showHint = GUISettingss.showHint;
-            showTimer = !GUISettingss.relaxMode;
-            soundsVolume = GUISettingss.volumeFX;
+            showHint = GUISettings.showHint;
+            showTimer = !GUISettings.relaxMode;
+            soundsVolume = GUISettings.volumeFX;
 
             // Cleared so a later scene load resumes, until the game end sets it again.
-            GUISettingss.startNewGame = false;
+            GUISettings.startNewGame = false;
         }
     }
 

@@ -99,10 +99,10 @@ public class GameManager : MonoBehaviour
     {
         if (isGameStarted)
         {
-            // On load, startTime comes from GUISettingss.savedTime, so the timer continues from
+            // On load, startTime comes from GUISettings.savedTime, so the timer continues from
             // there.
             timeTaken = startTime + Time.timeSinceLevelLoad;
-            GUISettingss.savedTime = timeTaken;
+            GUISettings.savedTime = timeTaken;
 
             _ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 
@@ -242,7 +242,7 @@ public class GameManager : MonoBehaviour
             gameOver.active = true;
 
             // Makes the next scene start a new game instead of resuming the finished one.
-            GUISettingss.startNewGame = true;
+            GUISettings.startNewGame = true;
             GameConfig.loadGame = false;
             GameConfig.CurrentGameState = GameConfig.cSplit.ToString();
         }
@@ -258,7 +258,7 @@ public class GameManager : MonoBehaviour
     IEnumerator LoadGameState(string loadState)
     {
         // Define Start Time
-        this.startTime = GUISettingss.savedTime;
+        this.startTime = GUISettings.savedTime;
         yield return null;
 
         // Fields must be read in the order SaveGameState wrote them, and m_i walks that order.

@@ -45,11 +45,11 @@ public class PlayIntroSound : UnityEngine.MonoBehaviour
         GUIAbout.coincharged = false;
         PlayIntroSound.theemail = System.String.Empty;
         PlayIntroSound.thecode = System.String.Empty;
-        GUISettingss.volumeFX = UnityEngine.PlayerPrefs.GetFloat("VolumeFX", (float)1);
-        GUISettingss.volumeBG = UnityEngine.PlayerPrefs.GetFloat("VolumeBG", (float)0.5);
-        GUISettingss.selectionLevel = UnityEngine.PlayerPrefs.GetInt("Level", 2);
-        GUISettingss.showHint = UnityEngine.PlayerPrefs.GetInt("ShowHint", 0) == 1;
-        GUISettingss.relaxMode = UnityEngine.PlayerPrefs.GetInt("RelaxMode", 0) == 1;
+        GUISettings.volumeFX = UnityEngine.PlayerPrefs.GetFloat("VolumeFX", (float)1);
+        GUISettings.volumeBG = UnityEngine.PlayerPrefs.GetFloat("VolumeBG", (float)0.5);
+        GUISettings.selectionLevel = UnityEngine.PlayerPrefs.GetInt("Level", 2);
+        GUISettings.showHint = UnityEngine.PlayerPrefs.GetInt("ShowHint", 0) == 1;
+        GUISettings.relaxMode = UnityEngine.PlayerPrefs.GetInt("RelaxMode", 0) == 1;
         PlayIntroSound.theemail = UnityEngine.PlayerPrefs.GetString("Email", System.String.Empty);
         PlayIntroSound.thecode = UnityEngine.PlayerPrefs.GetString("KeyCode", System.String.Empty);
         yield return new UnityEngine.WaitForSeconds((float)1);
@@ -391,11 +391,11 @@ public class PlayIntroSound : UnityEngine.MonoBehaviour
 
     public virtual void OnGUI()
     {
-        UnityEngine.GUI.matrix = UnityEngine.Matrix4x4.TRS(UnityEngine.Vector3.zero, UnityEngine.Quaternion.AngleAxis((float)0, new UnityEngine.Vector3((float)0, (float)1, (float)0)), new UnityEngine.Vector3((float)1 * UnityEngine.Screen.width / GUISettingss.widthLimit, (float)1 * UnityEngine.Screen.width / GUISettingss.widthLimit, (float)1));
+        UnityEngine.GUI.matrix = UnityEngine.Matrix4x4.TRS(UnityEngine.Vector3.zero, UnityEngine.Quaternion.AngleAxis((float)0, new UnityEngine.Vector3((float)0, (float)1, (float)0)), new UnityEngine.Vector3((float)1 * UnityEngine.Screen.width / GUISettings.widthLimit, (float)1 * UnityEngine.Screen.width / GUISettings.widthLimit, (float)1));
         int sizex;
-        sizex = GUISettingss.widthLimit;
+        sizex = GUISettings.widthLimit;
         int sizey;
-        sizey = GUISettingss.widthLimit * UnityEngine.Screen.height / UnityEngine.Screen.width;
+        sizey = GUISettings.widthLimit * UnityEngine.Screen.height / UnityEngine.Screen.width;
         UnityEngine.GUI.Box(new UnityEngine.Rect((float)(sizex / 2 - 300), (float)(sizey / 2 - 200), (float)600, (float)400), this.MyVideoTexture);
         UnityEngine.GUI.skin = this.skinrest;
         UnityEngine.GUI.skin.label.alignment = UnityEngine.TextAnchor.UpperCenter;

@@ -11,7 +11,7 @@ public class IntroTests
         Play.Start("VolumeFX=0.3\nVolumeBG=0.2\nLevel=4\nShowHint=1\nRelaxMode=1\n");
         Play.Do("wait 0.1");
         Assert.Equal((0.3f, 0.2f, 4, true, true),
-            (GUISettingss.volumeFX, GUISettingss.volumeBG, GUISettingss.selectionLevel, GUISettingss.showHint, GUISettingss.relaxMode));
+            (GUISettings.volumeFX, GUISettings.volumeBG, GUISettings.selectionLevel, GUISettings.showHint, GUISettings.relaxMode));
         Play.Do("wait 3.8");
         Assert.Equal("Intro", Engine.Scene);
         Play.Do("wait 0.2");

@@ -22,7 +22,7 @@ static class Play
     {
         File.WriteAllText(PlayerPrefs.path = Path.GetTempFileName(), prefs);
         HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + (port == 0 ? ClosedPort() : port));
-        GUISettingss.startNewGame = true;
+        GUISettings.startNewGame = true;
         GameConfig.CurrentGameState = "|";
         GameConfig.markersOnColoredCell = false;
         Console.SetOut(Output = new StringWriter());

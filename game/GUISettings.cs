@@ -2,7 +2,7 @@
 /// The menu settings that the intro reads from the saved preferences and the Game scene uses.
 /// </summary>
 [System.Serializable]
-public class GUISettingss : UnityEngine.MonoBehaviour
+public class GUISettings : UnityEngine.MonoBehaviour
 {
     [System.NonSerialized]
     public static float volumeFX = 1;
