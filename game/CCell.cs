@@ -83,10 +83,10 @@ public class CCell : MonoBehaviour
         switch (markerDistributionPattern)
         {
             case Patterns.Box:
-                DistributeMakersOverBox(); break;
+                DistributeMarkersOverBox(); break;
 
             case Patterns.Circle:
-                DistributeMakersOverCircle(); break;
+                DistributeMarkersOverCircle(); break;
         }
 
         HideMarkers();
@@ -142,7 +142,7 @@ public class CCell : MonoBehaviour
         }
     }
 
-    void DistributeMakersOverBox()
+    void DistributeMarkersOverBox()
     {
         int sqrtMark = GameConfig.iSqrtGridSize;
         float boxLength = GameConfig.cellLength;
@@ -171,7 +171,7 @@ public class CCell : MonoBehaviour
         }
     }
 
-    void DistributeMakersOverCircle()
+    void DistributeMarkersOverCircle()
     {
         int iMarks = GameConfig.iGridSize; // Ex: 9 
         float r = GameConfig.markRadius;
@@ -225,11 +225,11 @@ public class CCell : MonoBehaviour
         bAnimateColor = true;
     }
 
-    public void ChangeColorLightness(int I, float time)
+    public void ChangeColorLightness(int divisor, float time)
     {
-         // Divides each channel by I, which must not be zero. With I = 3, white becomes about 0.33
+         // Divides each channel by divisor, which must not be zero. With 3, white becomes about 0.33
          // grey, and alpha is 1.
-         this.opaqueColor = new Color(color.r/(float)I, color.g/(float)I, color.b/(float)I);
+         this.opaqueColor = new Color(color.r/divisor, color.g/divisor, color.b/divisor);
          transform.renderer.material.color = opaqueColor;
 
          this._time = time;

@@ -266,7 +266,7 @@ public class GameManager : MonoBehaviour
         int m_i = 0;
 
         // (1)  Elapsed time
-        float tempt = (float)System.Convert.ToDouble(data[m_i]);
+        float elapsedTime = (float)System.Convert.ToDouble(data[m_i]);
         m_i++;
 
         // (2)  Total cell count
@@ -286,13 +286,13 @@ public class GameManager : MonoBehaviour
             m_i++;
 
             // Is Given
-            bool cellIntervene;
+            bool cellIsGiven;
             if (System.Convert.ToInt16(data[m_i]) == 1)
-                cellIntervene = true;
+                cellIsGiven = true;
             else
-                cellIntervene = false;
+                cellIsGiven = false;
 
-            sudoku.Cells[i].isGiven = cellIntervene;
+            sudoku.Cells[i].isGiven = cellIsGiven;
             m_i++;
 
             // All Markers for a given cell

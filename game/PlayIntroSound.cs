@@ -16,9 +16,9 @@ public class PlayIntroSound : UnityEngine.MonoBehaviour
     [System.NonSerialized]
     public static string previousversion;
     [System.NonSerialized]
-    public static string mayorversion;
+    public static string majorversion;
     [System.NonSerialized]
-    public static string publmayorversion;
+    public static string publishedmajorversion;
     [System.NonSerialized]
     public static bool allchecks;
     bool updating;
@@ -40,8 +40,8 @@ public class PlayIntroSound : UnityEngine.MonoBehaviour
         }
         PlayIntroSound.gameversion = "11.1.0.0";
         PlayIntroSound.publishedversion = PlayIntroSound.gameversion;
-        PlayIntroSound.mayorversion = "33";
-        PlayIntroSound.publmayorversion = PlayIntroSound.mayorversion;
+        PlayIntroSound.majorversion = "33";
+        PlayIntroSound.publishedmajorversion = PlayIntroSound.majorversion;
         GUIAbout.coincharged = false;
         PlayIntroSound.theemail = System.String.Empty;
         PlayIntroSound.thecode = System.String.Empty;
@@ -293,7 +293,7 @@ public class PlayIntroSound : UnityEngine.MonoBehaviour
         yield return versionRequest;
         if (System.String.IsNullOrEmpty(versionRequest.error))
         {
-            PlayIntroSound.publmayorversion = versionRequest.text;
+            PlayIntroSound.publishedmajorversion = versionRequest.text;
         }
         if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.OSXPlayer)
         {
@@ -304,7 +304,7 @@ public class PlayIntroSound : UnityEngine.MonoBehaviour
                 PlayIntroSound.previousversion = versionRequest.text;
             }
         }
-        if (PlayIntroSound.publishedversion != PlayIntroSound.gameversion && PlayIntroSound.publmayorversion == PlayIntroSound.mayorversion && UnityEngine.Application.platform == UnityEngine.RuntimePlatform.OSXPlayer)
+        if (PlayIntroSound.publishedversion != PlayIntroSound.gameversion && PlayIntroSound.publishedmajorversion == PlayIntroSound.majorversion && UnityEngine.Application.platform == UnityEngine.RuntimePlatform.OSXPlayer)
         {
             this.updating = true;
             this.upgprogress = (float)0;
@@ -327,7 +327,7 @@ public class PlayIntroSound : UnityEngine.MonoBehaviour
             this.updating = false;
             yield return new UnityEngine.WaitForSeconds((float)2);
         }
-        if (PlayIntroSound.publishedversion != PlayIntroSound.gameversion && PlayIntroSound.publmayorversion == PlayIntroSound.mayorversion && UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WindowsPlayer)
+        if (PlayIntroSound.publishedversion != PlayIntroSound.gameversion && PlayIntroSound.publishedmajorversion == PlayIntroSound.majorversion && UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WindowsPlayer)
         {
             this.updating = true;
             this.upgprogress = (float)0;
@@ -400,7 +400,7 @@ public class PlayIntroSound : UnityEngine.MonoBehaviour
         UnityEngine.GUI.skin = this.skinrest;
         UnityEngine.GUI.skin.label.alignment = UnityEngine.TextAnchor.UpperCenter;
         UnityEngine.GUI.Label(new UnityEngine.Rect((float)(sizex / 2 - 200), (float)(sizey - 180), (float)400, (float)50), this.messageString);
-        if (PlayIntroSound.publmayorversion != PlayIntroSound.mayorversion && UnityEngine.GUI.Button(new UnityEngine.Rect((float)(sizex / 2 - 120), (float)(sizey - 80), (float)240, (float)60), "Download New Version"))
+        if (PlayIntroSound.publishedmajorversion != PlayIntroSound.majorversion && UnityEngine.GUI.Button(new UnityEngine.Rect((float)(sizex / 2 - 120), (float)(sizey - 80), (float)240, (float)60), "Download New Version"))
         {
             if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.OSXPlayer)
             {

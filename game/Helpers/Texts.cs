@@ -83,10 +83,10 @@ namespace Helpers
             int secs = total - (60 * mins);
 
             // The third field is tenths of a second. Example: 125.37 gives 02:05:03.
-            int milisecs = (int)(timeElapsed * 10);
-            milisecs -= 10 * (milisecs / 10);
+            int tenths = (int)(timeElapsed * 10);
+            tenths -= 10 * (tenths / 10);
 
-            return string.Format("{0:00}:{1:00}:{2:00}", mins, secs, milisecs);
+            return string.Format("{0:00}:{1:00}:{2:00}", mins, secs, tenths);
         }
     }
 }
