@@ -45,14 +45,14 @@ public class PlayIntroSound : UnityEngine.MonoBehaviour
         GUIAbout.coincharged = false;
         PlayIntroSound.theemail = System.String.Empty;
         PlayIntroSound.thecode = System.String.Empty;
-        GUISettings.volumeFX = UnityEngine.PlayerPrefs.GetFloat("VolumeFX", (float)1);
-        GUISettings.volumeBG = UnityEngine.PlayerPrefs.GetFloat("VolumeBG", (float)0.5);
+        GUISettings.volumeFX = UnityEngine.PlayerPrefs.GetFloat("VolumeFX", 1);
+        GUISettings.volumeBG = UnityEngine.PlayerPrefs.GetFloat("VolumeBG", 0.5f);
         GUISettings.selectionLevel = UnityEngine.PlayerPrefs.GetInt("Level", 2);
         GUISettings.showHint = UnityEngine.PlayerPrefs.GetInt("ShowHint", 0) == 1;
         GUISettings.relaxMode = UnityEngine.PlayerPrefs.GetInt("RelaxMode", 0) == 1;
         PlayIntroSound.theemail = UnityEngine.PlayerPrefs.GetString("Email", System.String.Empty);
         PlayIntroSound.thecode = UnityEngine.PlayerPrefs.GetString("KeyCode", System.String.Empty);
-        yield return new UnityEngine.WaitForSeconds((float)1);
+        yield return new UnityEngine.WaitForSeconds(1);
         if (UnityScript.Lang.Extensions.get_length(PlayIntroSound.theemail) > 6)
         {
             string password;
@@ -282,8 +282,7 @@ public class PlayIntroSound : UnityEngine.MonoBehaviour
         {
             GUIAbout.unlocked = false;
         }
-        UnityEngine.WWW versionRequest;
-        versionRequest = new UnityEngine.WWW("http://www.quabetix.example/ColorSudoku/downloads/version.txt");
+        UnityEngine.WWW versionRequest = new UnityEngine.WWW("http://www.quabetix.example/ColorSudoku/downloads/version.txt");
         yield return versionRequest;
         if (System.String.IsNullOrEmpty(versionRequest.error))
         {
@@ -307,13 +306,12 @@ public class PlayIntroSound : UnityEngine.MonoBehaviour
         if (PlayIntroSound.publishedversion != PlayIntroSound.gameversion && PlayIntroSound.publishedmajorversion == PlayIntroSound.majorversion && UnityEngine.Application.platform == UnityEngine.RuntimePlatform.OSXPlayer)
         {
             this.updating = true;
-            this.upgprogress = (float)0;
-            UnityEngine.WWW updateDownload;
-            updateDownload = new UnityEngine.WWW("http://www.quabetix.example/ColorSudoku/downloads/Data.zip");
+            this.upgprogress = 0;
+            UnityEngine.WWW updateDownload = new UnityEngine.WWW("http://www.quabetix.example/ColorSudoku/downloads/Data.zip");
             while (!updateDownload.isDone)
             {
                 this.upgprogress = updateDownload.progress;
-                yield return new UnityEngine.WaitForSeconds((float)0.1);
+                yield return new UnityEngine.WaitForSeconds(0.1f);
             }
             if (System.String.IsNullOrEmpty(updateDownload.error))
             {
@@ -325,27 +323,24 @@ public class PlayIntroSound : UnityEngine.MonoBehaviour
                 UnityEngine.MonoBehaviour.print("Error");
             }
             this.updating = false;
-            yield return new UnityEngine.WaitForSeconds((float)2);
+            yield return new UnityEngine.WaitForSeconds(2);
         }
         if (PlayIntroSound.publishedversion != PlayIntroSound.gameversion && PlayIntroSound.publishedmajorversion == PlayIntroSound.majorversion && UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WindowsPlayer)
         {
             this.updating = true;
-            this.upgprogress = (float)0;
-            UnityEngine.WWW updateDownload;
-            updateDownload = new UnityEngine.WWW("http://www.quabetix.example/ColorSudoku/downloads/WData.zip");
+            this.upgprogress = 0;
+            UnityEngine.WWW updateDownload = new UnityEngine.WWW("http://www.quabetix.example/ColorSudoku/downloads/WData.zip");
             while (!updateDownload.isDone)
             {
                 this.upgprogress = updateDownload.progress;
-                yield return new UnityEngine.WaitForSeconds((float)0.1);
+                yield return new UnityEngine.WaitForSeconds(0.1f);
             }
             if (System.String.IsNullOrEmpty(updateDownload.error))
             {
-                string dataPath;
                 // dataPath ends in "/ColorSudoku_Data", 17 characters.
-                dataPath = UnityEngine.Application.dataPath.Substring(0, UnityScript.Lang.Extensions.get_length(UnityEngine.Application.dataPath) - 17);
+                string dataPath = UnityEngine.Application.dataPath.Substring(0, UnityEngine.Application.dataPath.Length - 17);
                 dataPath = dataPath.Replace("/", "\\");
-                string zipPath;
-                zipPath = dataPath + "\\ColorSudoku_Data\\Data.zip";
+                string zipPath = dataPath + "\\ColorSudoku_Data\\Data.zip";
                 System.IO.File.WriteAllBytes(zipPath, updateDownload.bytes);
                 this.messageString = "Update Installed. Changes will not take \nplace until you next run the Game.";
             }
@@ -354,7 +349,7 @@ public class PlayIntroSound : UnityEngine.MonoBehaviour
                 UnityEngine.MonoBehaviour.print("Error");
             }
             this.updating = false;
-            yield return new UnityEngine.WaitForSeconds((float)2);
+            yield return new UnityEngine.WaitForSeconds(2);
         }
         PlayIntroSound.allchecks = true;
         yield break;
@@ -391,16 +386,14 @@ public class PlayIntroSound : UnityEngine.MonoBehaviour
 
     public virtual void OnGUI()
     {
-        UnityEngine.GUI.matrix = UnityEngine.Matrix4x4.TRS(UnityEngine.Vector3.zero, UnityEngine.Quaternion.AngleAxis((float)0, new UnityEngine.Vector3((float)0, (float)1, (float)0)), new UnityEngine.Vector3((float)1 * UnityEngine.Screen.width / GUISettings.widthLimit, (float)1 * UnityEngine.Screen.width / GUISettings.widthLimit, (float)1));
-        int sizex;
-        sizex = GUISettings.widthLimit;
-        int sizey;
-        sizey = GUISettings.widthLimit * UnityEngine.Screen.height / UnityEngine.Screen.width;
-        UnityEngine.GUI.Box(new UnityEngine.Rect((float)(sizex / 2 - 300), (float)(sizey / 2 - 200), (float)600, (float)400), this.MyVideoTexture);
+        UnityEngine.GUI.matrix = UnityEngine.Matrix4x4.TRS(UnityEngine.Vector3.zero, UnityEngine.Quaternion.AngleAxis(0, new UnityEngine.Vector3(0, 1, 0)), new UnityEngine.Vector3(1f * UnityEngine.Screen.width / GUISettings.widthLimit, 1f * UnityEngine.Screen.width / GUISettings.widthLimit, 1));
+        int sizex = GUISettings.widthLimit;
+        int sizey = GUISettings.widthLimit * UnityEngine.Screen.height / UnityEngine.Screen.width;
+        UnityEngine.GUI.Box(new UnityEngine.Rect(sizex / 2 - 300, sizey / 2 - 200, 600, 400), this.MyVideoTexture);
         UnityEngine.GUI.skin = this.skinrest;
         UnityEngine.GUI.skin.label.alignment = UnityEngine.TextAnchor.UpperCenter;
-        UnityEngine.GUI.Label(new UnityEngine.Rect((float)(sizex / 2 - 200), (float)(sizey - 180), (float)400, (float)50), this.messageString);
-        if (PlayIntroSound.publishedmajorversion != PlayIntroSound.majorversion && UnityEngine.GUI.Button(new UnityEngine.Rect((float)(sizex / 2 - 120), (float)(sizey - 80), (float)240, (float)60), "Download New Version"))
+        UnityEngine.GUI.Label(new UnityEngine.Rect(sizex / 2 - 200, sizey - 180, 400, 50), this.messageString);
+        if (PlayIntroSound.publishedmajorversion != PlayIntroSound.majorversion && UnityEngine.GUI.Button(new UnityEngine.Rect(sizex / 2 - 120, sizey - 80, 240, 60), "Download New Version"))
         {
             if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.OSXPlayer)
             {
@@ -417,18 +410,14 @@ public class PlayIntroSound : UnityEngine.MonoBehaviour
         }
         if (this.updating)
         {
-            UnityEngine.GUI.Label(new UnityEngine.Rect(UnityEngine.Screen.width / 2 - 50, UnityEngine.Camera.main.pixelRect.height - 70, (float)200, (float)20), "Updating the Game...");
-            UnityEngine.GUI.Button(new UnityEngine.Rect(UnityEngine.Screen.width / 2 - 100 - 5, UnityEngine.Camera.main.pixelRect.height - 25 - 25, (float)210, (float)20), System.String.Empty);
+            UnityEngine.GUI.Label(new UnityEngine.Rect(UnityEngine.Screen.width / 2 - 50, UnityEngine.Camera.main.pixelRect.height - 70, 200, 20), "Updating the Game...");
+            UnityEngine.GUI.Button(new UnityEngine.Rect(UnityEngine.Screen.width / 2 - 100 - 5, UnityEngine.Camera.main.pixelRect.height - 25 - 25, 210, 20), System.String.Empty);
             if (!(this.upgprogress >= 0.05f))
             {
                 this.upgprogress = 0.05f;
             }
-            UnityEngine.GUI.Button(new UnityEngine.Rect(UnityEngine.Screen.width / 2 - 100, UnityEngine.Camera.main.pixelRect.height - 20 - 25, 200 * this.upgprogress, (float)10), System.String.Empty);
+            UnityEngine.GUI.Button(new UnityEngine.Rect(UnityEngine.Screen.width / 2 - 100, UnityEngine.Camera.main.pixelRect.height - 20 - 25, 200 * this.upgprogress, 10), System.String.Empty);
         }
         UnityEngine.GUI.skin.label.alignment = UnityEngine.TextAnchor.UpperLeft;
-    }
-
-    public virtual void Main()
-    {
     }
 }
