@@ -34,14 +34,14 @@ namespace Helpers
         /// </summary>
         /// <param name="s">String to convert.</param>
         /// <returns>String with appended characters for separation.</returns>
-        public static string ToSaveFormat(string s) // (string s)
+        public static string ToSaveFormat(string s)
         {
             // Every field ends with cSplit, so a saved string ends with one and Split yields a
             // trailing empty entry.
             return s + GameConfig.cSplit;
         }
 
-        public static string ToSaveFormat(bool b) // (bool b)
+        public static string ToSaveFormat(bool b)
         {
             // "1" and "0" match the == 1 test in LoadGameState.
             if (b)
